@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class ImmASlapABithchchd : MonoBehaviour 
+{
+
+	void Awake () 
+	{
+		Application.LoadLevel(1);
+	}
+	
+	// Update is called once per frame
+	void Update () 
+	{
+	
+	}
+}
