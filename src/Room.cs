@@ -2,8 +2,8 @@
 /// Records which of a room's four sides are open and, when spawnDoor is set, places doors on them.
 /// Direction index 0–3 means up, down, right, left in GetIsDirOpen, in the dirs arrays and in the
 /// inverse table, so all three must keep that order. Start waits one fixed update so Level can
-/// initialize, then passes Level.CreateDoor the point 10 units out on each open side. A door is
-/// spawned 5 units out, facing outward, only when CreateDoor returns true.
+/// initialize, then passes Level.CreateDoor the door's own point, 5 units out on each open side. A
+/// door is spawned there, facing outward, only when CreateDoor returns true.
 /// </summary>
 public class Room : UnityEngine.MonoBehaviour
 {
@@ -65,11 +65,11 @@ public class Room : UnityEngine.MonoBehaviour
 
                 // dir's x and y are scaled by 10 onto world x and z.
                 UnityEngine.Vector3 forward = new UnityEngine.Vector3(dir.x * 10.0f, 0.0f, dir.y * 10.0f);
-                UnityEngine.Vector3 position = this.transform.position + forward;
+                UnityEngine.Vector3 position = this.transform.position + forward * 0.5f;
 
                 if (this.GetIsDirOpen(i) && level.CreateDoor(position))
                 {
-                    UnityEngine.Instantiate(
+                    UnityEngine.Object.Instantiate(
                             doorPrefab,
                             this.transform.position + new UnityEngine.Vector3(dir.x * 5.0f, 0.0f, dir.y * 5.0f),
                             UnityEngine.Quaternion.LookRotation(forward));
