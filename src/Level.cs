@@ -289,7 +289,9 @@ public class Level : MonoBehaviour
 		for( int i = 0; i < 4; i++ ) {
 			Point2D point = start + dirs[i];
 			if( map.ContainsKey( point ) && map.ContainsKey( start ) == false && map[point].GetIsInverseOpen( i ) ) {
-				Room room = CreateRoom( start, endCaps[i] );
+				// endCaps[i] is the cap put in direction i of a room (see FillOuter); this one lies
+				// in the opposite direction of point: up<->down, right<->left.
+				Room room = CreateRoom( start, endCaps[i ^ 1] );
 				return;
 			}
 		}
@@ -297,9 +299,9 @@ public class Level : MonoBehaviour
 
 	void GenerateOuter()
 	{
-		GenerateOuter( new Point2D( HALF_SIZE, -HALF_SIZE ), new Point2D( 0, 1 ), rightEnd );
+		GenerateOuter( new Point2D( HALF_SIZE, -HALF_SIZE + 1 ), new Point2D( 0, 1 ), rightEnd );
 		GenerateOuter( new Point2D( -HALF_SIZE, -HALF_SIZE ), new Point2D( 0, 1 ), leftEnd );
-		GenerateOuter( new Point2D( -HALF_SIZE, -HALF_SIZE ), new Point2D( 1, 0 ), botEnd );
+		GenerateOuter( new Point2D( -HALF_SIZE + 1, -HALF_SIZE ), new Point2D( 1, 0 ), botEnd );
 		GenerateOuter( new Point2D( -HALF_SIZE, HALF_SIZE ), new Point2D( 1, 0 ), topEnd );
 	}
 
