@@ -63,8 +63,10 @@ public static class Scenes
             Engine.Set(gameAudio, sound, audio.AddComponent<AudioSource>());
 
         GameObject door = Engine.Prefab(new GameObject("Door"));
-        GameObject panel = Box(Child(door, "Panel", 0, 1.5f), 2, 0.2f, 3, true);
-        // Door tells the sides apart by its up axis and swings about its forward axis: up lies level.
+        // Door tells the sides apart by its up axis and swings about its forward axis: up lies level,
+        // forward upright through the hinge, and the leaf reaches 2 units along its right axis.
+        GameObject panel = Box(Child(door, "Panel", -1, 1.5f), 2, 0.2f, 3, true);
+        panel.GetComponent<Collider>().center = new Vector3(1, 0, 0);
         panel.transform.localRotation = Quaternion.Euler(90, 0, 0);
         panel.AddComponent<Door>();
 

@@ -291,7 +291,7 @@ public class TestMultiplayer : MonoBehaviour {
 			
 				// The flashlight works while the right trigger is at 0.5 or more and the battery
 				// is above 0.
-				if (state.Triggers.Right >= 0.5)
+				if (state.Triggers.Right >= 0.5 && batteryLife > 0)
 				{
 					if (batteryLife>0) {
 					

@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         static int count;
         internal readonly int id = ++count;
-        public Vector3 size = Vector3.one;
+        public Vector3 center, size = Vector3.one;
         public bool isTrigger;
 
         internal Rigidbody attachedRigidbody
@@ -33,8 +33,8 @@ namespace UnityEngine
                 Math.Abs(a.x) + Math.Abs(b.x) + Math.Abs(c.x),
                 Math.Abs(a.y) + Math.Abs(b.y) + Math.Abs(c.y),
                 Math.Abs(a.z) + Math.Abs(b.z) + Math.Abs(c.z));
-            min = transform.position - extent;
-            max = transform.position + extent;
+            min = transform.position + r * center - extent;
+            max = transform.position + r * center + extent;
         }
     }
 
@@ -87,7 +87,7 @@ namespace UnityEngine
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 Quaternion inverse = Quaternion.Inverse(c.transform.rotation);
-                Vector3 o = inverse * (origin - c.transform.position), v = inverse * dir;
+                Vector3 o = inverse * (origin - c.transform.position) - c.center, v = inverse * dir;
                 float near = float.NegativeInfinity, far = float.PositiveInfinity;
                 int axis = 0;
                 for (int k = 0; k < 3; k++)
