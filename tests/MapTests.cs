@@ -32,4 +32,23 @@ public class MapTests
         }
         Assert.Equal(map.Count, reached.Count);
     }
+
+    [Fact]
+    public void StartGameCreatesTheHumansInTheirQuadrantsAndTheWinConditionAndTheSameSeedTheSameMap()
+    {
+        Play.ToGame(12);
+        string[] first = Play.All<Room>().Select(r => r.name).ToArray();
+        Assert.True(Play.Find("MapCamera").camera.enabled);
+        Assert.NotNull(Object.FindObjectOfType<WinningScript>());
+        Vector3[] quadrants = { new Vector3(1, 0, 1), new Vector3(-1, 0, 1), new Vector3(1, 0, -1), new Vector3(-1, 0, -1) };
+        for (int i = 0; i < 4; i++)
+        {
+            TestMultiplayer human = Play.Find("Human" + (i + 1) + "(Clone)").GetComponent<TestMultiplayer>();
+            Assert.Equal(i, human.playerNum);
+            Assert.True(Vector3.Angle(quadrants[i], human.transform.position) < 45);
+            for (int k = 0; k < 4; k++) Assert.Equal(k != i, human.playerMap.transform.FindChild("Fog" + (k + 1)).gameObject.activeSelf);
+        }
+        Play.ToGame(12);
+        Assert.Equal(first, Play.All<Room>().Select(r => r.name));
+    }
 }
