@@ -7,7 +7,8 @@
 //   move NAME X Y Z [HEADING]   places an object, as the missing walking animations would
 //   press NAME                  presses a menu button: calls the handler bound to it
 //   show NAME                   prints an object, its children and its components' state
-// NAME is an object's name or a path "Name/Child"; "Name#2" is the second object of that name.
+//   rumble                      prints the motor levels set on each pad
+// NAME is an object's name or a path "Name/Child"; "Name#2/Child" starts at the second object of that name.
 using System;
 using System.Collections;
 using System.IO;
@@ -69,6 +70,8 @@ public static class Runner
                 break;
             case "show":
                 return Show(Find(line.Trim().Substring(4).Trim()));
+            case "rumble":
+                return "[frame " + Time.frameCount + "] rumble:" + string.Concat(Enumerable.Range(0, 4).Select(i => " pad " + (i + 1) + " " + GamePad.Vibration[i, 0] + "/" + GamePad.Vibration[i, 1])) + "\n";
             default:
                 throw new FormatException("unknown command: " + line);
         }
@@ -104,9 +107,8 @@ public static class Runner
     /// <summary>A scene object by name or path, inactive ones too.</summary>
     public static GameObject Find(string name)
     {
-        string[] parts = name.Split('#');
-        string[] path = parts[0].Split(new[] { '/' }, 2);
-        GameObject found = Engine.SceneObjects().Where(g => g.name == path[0]).ElementAtOrDefault(parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0);
+        string[] path = name.Split(new[] { '/' }, 2), parts = path[0].Split('#');
+        GameObject found = Engine.SceneObjects().Where(g => g.name == parts[0]).ElementAtOrDefault(parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0);
         if (found != null && path.Length > 1) found = found.transform.FindChild(path[1])?.gameObject;
         return found ?? throw new ArgumentException("no object " + name);
     }

@@ -14,11 +14,13 @@ public class ChestTests
         Play.Move(ghost, chest.transform.position);
         Play.More("run 1");
         Assert.True(chest.activeInHierarchy && Object.FindObjectOfType<EndDoor>() == null);
+        Play.Move(humans[0], chest.transform.position + Vector3.right * 1.2f);
+        Play.More("run 1");
         Play.Move(humans[0], chest.transform.position);
         Play.More("run 2");
         Assert.True(humans[0].GetComponent<TestMultiplayer>().hasKey);
         Assert.Null(Object.FindObjectOfType<Chest>());
-        Transform door = Object.FindObjectOfType<EndDoor>().transform;
+        Transform door = Assert.Single(Play.All<EndDoor>()).transform;
         Assert.Contains(door.position, Play.Tagged("EndDoorSpawn").Select(m => m.transform.position));
 
         Play.Move(humans[1], door.position);

@@ -169,12 +169,6 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.time = (Time.frameCount - 1) * Time.deltaTime;
-            foreach (MonoBehaviour b in Behaviours())
-                if (!b.started)
-                {
-                    b.started = true;
-                    Send(b, "Start", null);
-                }
             Run("FixedUpdate");
             Physics.Simulate();
             Resume(true);
@@ -190,10 +184,19 @@ namespace UnityEngine
             return Live().SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
         }
 
+        /// <summary>Sends the message to each live behaviour, after its Start if it has not started.</summary>
         static void Run(string message)
         {
             foreach (MonoBehaviour b in Behaviours())
-                if (b.enabled && b.gameObject.activeInHierarchy && !b.gameObject.destroyed) Send(b, message, null);
+                if (b.enabled && b.gameObject.activeInHierarchy && !b.gameObject.destroyed)
+                {
+                    if (!b.started)
+                    {
+                        b.started = true;
+                        Send(b, "Start", null);
+                    }
+                    Send(b, message, null);
+                }
         }
 
         static void Resume(bool fixedStep)
