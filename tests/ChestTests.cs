@@ -7,8 +7,7 @@ public class ChestTests
     [Fact]
     public void AHumanTakesTheKeyFromTheChestAndEscapesFirstThenTheOthers()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject ghost = Play.Tagged("Ghost")[0], chest = Object.FindObjectOfType<Chest>().gameObject;
         GameObject[] humans = Play.Tagged("Player");
         Play.Move(ghost, chest.transform.position);

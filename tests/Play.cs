@@ -26,6 +26,13 @@ static class Play
         Script("seed " + seed, "run 2", "pad 1 start", "run 1", "pad 1 a", "pad 2 a", "pad 3 a", "pad 4 a", "run 157");
     }
 
+    /// <summary>Seed 7, a few frames after Human1 died into the ghost on pad 1.</summary>
+    public static void AfterFirstDeath()
+    {
+        ToGame(7);
+        More("run 52");
+    }
+
     public static GameObject Find(string name) { return Runner.Find(name); }
 
     public static GameObject[] Tagged(string tag) { return GameObject.FindGameObjectsWithTag(tag); }

@@ -31,8 +31,7 @@ public class RoundTests
     [Fact]
     public void AHumanWalkingIntoADoorSwingsItAwayFromThemOnceWithTheSound()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject human = Play.Tagged("Player")[0];
         Transform leaf = Play.All<Door>().OrderBy(d => (d.transform.parent.position - human.transform.position).magnitude).First().transform;
         Vector3 wall = leaf.parent.position, inward = (human.transform.position - wall).normalized, shut = leaf.up;
@@ -62,8 +61,7 @@ public class HumanTests
     [Fact]
     public void TheFlashlightDrainsDimsFlickersAndChargesByAlternateShoulders()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject human = Play.Tagged("Player")[0];
         TestMultiplayer player = human.GetComponent<TestMultiplayer>();
         Light light = player.flashLight;
@@ -102,8 +100,7 @@ public class HumanTests
     [Fact]
     public void HumansMeetingClearEachOthersFogAndTakeTheKeyFromTheDead()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject[] humans = Play.Tagged("Player");
         GameObject a = humans[0], b = humans[1], c = humans[2];
         Assert.True(Fog(a, b) && Fog(b, a));
@@ -125,8 +122,7 @@ public class HumanTests
     [Fact]
     public void WithNoLivingHumanLeftTheGameOverShowsAndStartGoesBackToTheTitle()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject[] humans = Play.Tagged("Player");
         Traps fire = Play.Burn(humans[0], Play.Tagged("Ghost")[0]);
         Play.Move(humans[1], fire.transform.position - Vector3.up);
@@ -143,8 +139,7 @@ public class HumanTests
     [Fact]
     public void TheSticksTurnAndTiltTheHumanAndSetTheWalkValuesAndTheTriggerRaisesTheMap()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject human = Play.Tagged("Player")[0];
         Play.Pad(human, "rx=0.5 ry=-1 lx=0.25 ly=-0.75 lt=0.8");
         Play.More("run 10");

@@ -18,8 +18,7 @@ public class TrapTests
     [Fact]
     public void AHumanInLitFlamesDiesIntoAGhostAndAGhostThereIsUnharmed()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject human = Play.Tagged("Player")[0], ghost = Play.Tagged("Ghost")[0];
         Play.Burn(human, ghost);
         Assert.Equal("Dead", human.tag);
@@ -31,8 +30,7 @@ public class TrapTests
     [Fact]
     public void TheGhostAimsPossessesLeavesAndSpringsEachKindOfTrap()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject ghost = Play.Tagged("Ghost")[0];
         Play.Burn(Play.Tagged("Player")[0], ghost);
         GameObject other = Play.Tagged("Ghost").Single(g => g != ghost);
@@ -82,8 +80,7 @@ public class TrapTests
     [Fact]
     public void AFireTrapBurnsForThreeSecondsAndASecondPressDoesNotExtendIt()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject ghost = Play.Tagged("Ghost")[0];
         Spring(ghost, TrapType.Fire);
         GameObject[] flames = Play.Find("Level").GetComponentsInChildren<Collider>().Where(c => c.tag == "Trap").Select(c => c.gameObject).ToArray();
@@ -99,8 +96,7 @@ public class TrapTests
     [Fact]
     public void AHumansBeamRumblesThePossessingGhostAndThrowsItOutAfterThreeSeconds()
     {
-        Play.ToGame(7);
-        Play.More("run 52");
+        Play.AfterFirstDeath();
         GameObject ghost = Play.Tagged("Ghost")[0], human = Play.Tagged("Player")[0];
         int pad = ghost.GetComponent<TestMultiplayer>().playerNum;
         Traps trap = Play.Possess(ghost, TrapType.Spike);
