@@ -156,8 +156,6 @@ namespace UnityEngine
             }
             return AngleAxis(Vector3.Angle(from, to), axis);
         }
-
-        public override string ToString() { return eulerAngles.ToString(); }
     }
 
     public struct Rect

@@ -112,7 +112,6 @@ namespace UnityEngine
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(string type) { return gameObject.GetComponent(type); }

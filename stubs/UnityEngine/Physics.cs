@@ -47,13 +47,11 @@ namespace UnityEngine
     {
         public Collider collider;
         public Transform transform { get { return collider.transform; } }
-        public GameObject gameObject { get { return collider.gameObject; } }
     }
 
     public struct RaycastHit
     {
         public Vector3 point, normal;
-        public float distance;
         public Collider collider;
         public Transform transform { get { return collider.transform; } }
     }
@@ -106,7 +104,7 @@ namespace UnityEngine
                 Vector3 normal = Vector3.zero;
                 if (axis == 0) normal.x = -Math.Sign(v.x); else if (axis == 1) normal.y = -Math.Sign(v.y); else normal.z = -Math.Sign(v.z);
                 best = near;
-                hitInfo = new RaycastHit { point = origin + dir * near, normal = c.transform.rotation * normal, distance = near, collider = c };
+                hitInfo = new RaycastHit { point = origin + dir * near, normal = c.transform.rotation * normal, collider = c };
             }
             return hitInfo.collider != null;
         }
