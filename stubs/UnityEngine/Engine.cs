@@ -179,15 +179,10 @@ namespace UnityEngine
             if (pendingLevel >= 0) Load(pendingLevel);
         }
 
-        static List<MonoBehaviour> Behaviours()
-        {
-            return Live().SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
-        }
-
         /// <summary>Sends the message to each live behaviour, after its Start if it has not started.</summary>
         static void Run(string message)
         {
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in Live().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
                 if (b.enabled && b.gameObject.activeInHierarchy && !b.gameObject.destroyed)
                 {
                     if (!b.started)
