@@ -108,7 +108,10 @@ public class HumanTests
         Play.More("run 1");
         Assert.False(Fog(a, b) || Fog(b, a));
         Assert.True(Play.Played(1) > 0);
-        Play.Move(c, Object.FindObjectOfType<Chest>().transform.position - new Vector3(0, 0.8f, 0));
+        Vector3 chest = Object.FindObjectOfType<Chest>().transform.position - new Vector3(0, 0.8f, 0);
+        Play.Move(c, chest + Vector3.right * 1.2f);
+        Play.More("run 1");
+        Play.Move(c, chest);
         Play.More("run 1");
         Play.Burn(c, Play.Tagged("Ghost")[0]);
         Play.More("run 160");

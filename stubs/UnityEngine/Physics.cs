@@ -68,9 +68,9 @@ namespace UnityEngine
     {
         internal static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
-        static List<Collider> Colliders()
+        static List<Collider> Colliders(List<GameObject> live)
         {
-            return Engine.Live().SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+            return live.SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
         }
 
         static float At(Vector3 v, int axis) { return axis == 0 ? v.x : axis == 1 ? v.y : v.z; }
@@ -81,7 +81,7 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             Vector3 dir = direction.normalized;
             float best = maxDistance;
-            foreach (Collider c in Colliders())
+            foreach (Collider c in Colliders(Engine.Live()))
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 Quaternion inverse = Quaternion.Inverse(c.transform.rotation);
@@ -112,9 +112,10 @@ namespace UnityEngine
         /// <summary>One physics step: moves the rigidbodies, then reports contacts that began or ended.</summary>
         internal static void Simulate()
         {
-            foreach (Rigidbody r in Engine.Live().SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
+            List<GameObject> live = Engine.Live();
+            foreach (Rigidbody r in live.SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
                 r.transform.position += r.velocity * Time.fixedDeltaTime;
-            List<Collider> all = Colliders();
+            List<Collider> all = Colliders(live);
             Dictionary<Collider, Rigidbody> bodies = all.ToDictionary(c => c, c => c.attachedRigidbody);
             Dictionary<Collider, (Vector3, Vector3)> bounds = new Dictionary<Collider, (Vector3, Vector3)>();
             foreach (Collider c in all)
