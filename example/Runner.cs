@@ -3,6 +3,7 @@
 //   seed N                      sets the random seed
 //   pad N [start] [a] [b] [lb] [rb] [lt=F] [rt=F] [lx=F] [ly=F] [rx=F] [ry=F]
 //                               holds these on pad N (1-4) until its next pad line; the rest is let go
+//   pad N off                   unplugs pad N until its next pad line
 //   run N                       runs N frames (50 a second)
 //   move NAME X Y Z [HEADING]   places an object, as the missing walking animations would
 //   press NAME                  presses a menu button: calls the handler bound to it
@@ -87,6 +88,7 @@ public static class Runner
             float v = kv.Length > 1 ? float.Parse(kv[1]) : 0;
             switch (kv[0])
             {
+                case "off": s.IsConnected = false; break;
                 case "start": s.Buttons.Start = ButtonState.Pressed; break;
                 case "a": s.Buttons.A = ButtonState.Pressed; break;
                 case "b": s.Buttons.B = ButtonState.Pressed; break;

@@ -266,7 +266,7 @@ public class Level : MonoBehaviour
 		Point2D[] dirs = { Point2D.Up, Point2D.Down, Point2D.Right, Point2D.Left };
 		for( int i = 0; i < 4; i++ ) { 
 			Point2D point = start + dirs[i];
-			if( map.ContainsKey( point ) == false && map[start].GetIsDirOpen( i ) == true )
+			if( map.ContainsKey( point ) == false && map.ContainsKey( start ) && map[start].GetIsDirOpen( i ) == true )
 			{
 				CreateRoom(point, endCaps[i]);
 			}

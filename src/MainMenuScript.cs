@@ -32,6 +32,7 @@ public class MainMenuScript : MonoBehaviour {
 	void Update () {
 		if(!playerIndexSet)
 		{
+			playersConnected = 0;
 			for(int i = 0; i < 4; i++)
 			{
 				PlayerIndex testPlayerIndex = (PlayerIndex)i;

@@ -142,6 +142,7 @@ public class TestMultiplayer : MonoBehaviour {
 			// default, PlayerIndex.One. The scan runs again every frame until playersConnected
 			// reaches 4.
 			if(!playerIndexSet) {
+				playersConnected = 0;
 				for ( int i = 0; i < 4; ++i ) {
 					PlayerIndex testPlayerIndex = (PlayerIndex)i;
 					GamePadState testState = GamePad.GetState(testPlayerIndex);
@@ -403,7 +404,13 @@ public class TestMultiplayer : MonoBehaviour {
 				{
 					flashLight.enabled = false;
 
-					chargeMessage.SetActive(true);
+					chargeMessage.SetActive(batteryLife <= 50);
+
+					// As when the beam misses: the rumble stops and the kick countdown starts over.
+					if (kickTimer!= 3){
+						kickTimer = 3;
+						GamePad.SetVibration( playerIndex[vibratePlayer], 0, 0 );
+					}
 
 				}
 			
@@ -556,6 +563,7 @@ public class TestMultiplayer : MonoBehaviour {
 		
 		foreach(Renderer ren in renderers)
 			ren.enabled = false;
+		flashLight.enabled = false;
 
 
 		GameObject Ghost = (GameObject) Instantiate(GhostPrefab, transform.position - transform.forward*2 + transform.up,transform.rotation);

@@ -38,6 +38,7 @@ public class WinningScript : MonoBehaviour
         if(endGame){
 
             if(!playerIndexSet) {
+            playersConnected = 0;
             for ( int i = 0; i < 4; ++i ) {
                 PlayerIndex testPlayerIndex = (PlayerIndex)i;
                 GamePadState testState = GamePad.GetState(testPlayerIndex);

@@ -36,6 +36,15 @@ public class MenuTests
         Assert.Equal(4, Play.Tagged("Player").Length);
     }
 
+    [Fact]
+    public void APadPluggedInLateDrivesItsOwnPlayerInTheLobbyAndInTheGame()
+    {
+        Play.Script("seed 7", "pad 2 off", "pad 3 off", "pad 4 off", "run 2", "pad 1 start", "run 10", "pad 1", "pad 2", "run 2", "pad 1 a", "run 1");
+        Assert.Equal("Player 1 Ready\nPlayer 2 Not Ready\nPlayer 3 Ready\nPlayer 4 Ready\n", Play.Find("Menu/ReadyScreen/PlayerReadyList").GetComponent<Text>().text);
+        Play.More("pad 2 a", "run 157", "pad 1", "pad 2", "run 20", "pad 3 rx=1", "run 10");
+        Assert.Equal(80, Play.Find("Human3(Clone)").transform.eulerAngles.y, 3);
+    }
+
     [Theory]
     [InlineData("QuitButton")]
     [InlineData("ExitButton")]

@@ -109,6 +109,11 @@ public class TrapTests
         Play.More("run 1");
         Assert.Equal(0, GamePad.Vibration[pad, 0]);
         Play.Move(human, human.transform.position, 0);
+        Play.More("run 10");
+        Play.Pad(human);
+        Play.More("run 1");
+        Assert.Equal(0, GamePad.Vibration[pad, 0]);
+        Play.Pad(human, "rt=1");
         Play.More("run 148");
         Assert.True(trap.occupied);
         Play.More("run 4");
