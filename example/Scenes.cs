@@ -11,7 +11,7 @@ public static class Scenes
 
     public static void Register()
     {
-        Engine.Scene(0, () => new GameObject("Boot").AddComponent<ImmASlapABithchchd>());
+        Engine.Scene(0, () => new GameObject("Boot").AddComponent<LoadGameScene>());
         Engine.Scene(1, Game);
     }
 

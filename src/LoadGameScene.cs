@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ImmASlapABithchchd : MonoBehaviour 
+public class LoadGameScene : MonoBehaviour 
 {
 
 	void Awake () 
