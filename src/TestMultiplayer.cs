@@ -355,7 +355,7 @@ public class TestMultiplayer : MonoBehaviour {
 							
 							if (hitPlayer.transform.GetComponent<Traps> ().GetOccupied () == true)
 							{
-								Transform playerK = hitPlayer.transform.GetComponent<Traps> ().GetPlayerNum();
+								Transform playerK = hitPlayer.transform.GetComponent<Traps> ().GetOccupiedPlayer();
 					
 								// Stored so the rumble can be stopped after the beam moves off the
 								// trap.
@@ -377,7 +377,7 @@ public class TestMultiplayer : MonoBehaviour {
 								{
 									kickTimer -= Time.deltaTime;
 									
-									Transform playerV = hitPlayer.transform.GetComponent<Traps> ().GetPlayerNum();
+									Transform playerV = hitPlayer.transform.GetComponent<Traps> ().GetOccupiedPlayer();
 									
 									GamePad.SetVibration( playerIndex[vibratePlayer],
 									                     1,

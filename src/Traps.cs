@@ -1,9 +1,9 @@
 /// <summary>
 /// Keeps one trap's possession state and fires it. PossessTrap stores the occupying ghost's
-/// transform; LeaveTrap and ActivateTrap clear occupied, and GetPlayerNum returns that transform
-/// rather than a number so a human's flashlight can eject the ghost. Non-fire traps restart the
-/// parent Animator's "Start" state, and sounds go through GameAudio. A fire trap turns on its
-/// parent's children except "Plane", and Update turns them off again after 3 seconds.
+/// transform; LeaveTrap and ActivateTrap clear occupied, and GetOccupiedPlayer returns that
+/// transform so a human's flashlight can eject the ghost. Non-fire traps restart the parent
+/// Animator's "Start" state, and sounds go through GameAudio. A fire trap turns on its parent's
+/// children except "Plane", and Update turns them off again after 3 seconds.
 /// </summary>
 public enum TrapType
 {
@@ -21,7 +21,7 @@ public class Traps : UnityEngine.MonoBehaviour
     private TrapType type;
     public bool occupied = false;
     /// <summary>
-    /// LeaveTrap does not clear this, so GetPlayerNum keeps returning the last occupant.
+    /// LeaveTrap does not clear this, so GetOccupiedPlayer keeps returning the last occupant.
     /// </summary>
     private UnityEngine.Transform occupiedPlayer;
     public bool fireActive = false;
@@ -35,7 +35,7 @@ public class Traps : UnityEngine.MonoBehaviour
 
     private void Start()
     {
-        fireTimer = 3.0f;
+        fireTimer = fireActiveTime;
     }
 
     private void Update()
@@ -55,7 +55,7 @@ public class Traps : UnityEngine.MonoBehaviour
 
                 transform.parent.collider.enabled = true;
 
-                fireTimer = 3.0f;
+                fireTimer = fireActiveTime;
             }else{
                 fireTimer -= UnityEngine.Time.deltaTime;
             }
@@ -126,7 +126,7 @@ public class Traps : UnityEngine.MonoBehaviour
         return occupied;
     }
 
-    public UnityEngine.Transform GetPlayerNum()
+    public UnityEngine.Transform GetOccupiedPlayer()
     {
         return occupiedPlayer;
     }

@@ -41,7 +41,7 @@ public class TrapTests
         Assert.Equal(spike.transform.position.z, ghost.transform.position.z);
         Play.Move(other, spike.transform.position - new Vector3(0, 0, 5));
         Play.More("pad " + (other.GetComponent<TestMultiplayer>().playerNum + 1) + " lt=1", "run 1");
-        Assert.Equal(ghost.transform, spike.GetPlayerNum());
+        Assert.Equal(ghost.transform, spike.GetOccupiedPlayer());
         Assert.False(other.GetComponent<TestMultiplayer>().inTrap);
         Play.Pad(other);
         Play.Pad(ghost, "lt=1");
