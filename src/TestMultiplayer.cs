@@ -73,11 +73,11 @@ public class TestMultiplayer : MonoBehaviour {
 	public UnityEngine.UI.Slider batterySlider; 
 
 	/// <summary>
-	/// elapsedTime paces battery drain; eTime counts down between flicker toggles while the battery
-	/// is low.
+	/// elapsedTime paces battery drain; flickerTimer counts down between flicker toggles while the
+	/// battery is low.
 	/// </summary>
 	private float elapsedTime = 0.0f;
-	private float eTime;
+	private float flickerTimer;
 
 	//Jerking script
 	private bool rightButtonShoulder;
@@ -114,8 +114,8 @@ public class TestMultiplayer : MonoBehaviour {
 
 		charging = false;
 
-		// 3 is the idle value that the beam-off check in Update compares against.
-		kickTimer = 3;
+		// timeToKick is the idle value that the beam-off check in Update compares against.
+		kickTimer = timeToKick;
 
 		// Humans expect a child named "Base Human001Pelvis", and every collider under it is
 		// switched off.
@@ -184,9 +184,9 @@ public class TestMultiplayer : MonoBehaviour {
 				// Pushing the stick up lowers the angle, so the view tilts up; at 60 fps a full
 				// stick moves about 6.7 degrees per frame until it reaches ±45.
 				yCamRot = Mathf.Clamp (yCamRot + -state.ThumbSticks.Right.Y * (lookSensitivity * 2) * Time.deltaTime, -45, 45);
-				Vector3 testR = gameObject.transform.FindChild("Camera").localEulerAngles;
-				testR.x = yCamRot;
-				gameObject.transform.FindChild("Camera").localEulerAngles = testR;
+				Vector3 cameraAngles = gameObject.transform.FindChild("Camera").localEulerAngles;
+				cameraAngles.x = yCamRot;
+				gameObject.transform.FindChild("Camera").localEulerAngles = cameraAngles;
 				
 				
 				// modifies velocity component of object, will apply force until you tell it not to
@@ -268,11 +268,11 @@ public class TestMultiplayer : MonoBehaviour {
 			}else{
 				// Human branch: MapUp follows the left trigger held at 0.8 or more.
 				playerAnimator.SetBool("MapUp", state.Triggers.Left >= 0.8f);
-				((Animator) GetComponent ("Animator")).speed = 5;
+				GetComponent<Animator>().speed = 5;
 				yCamRot = Mathf.Clamp (yCamRot + -state.ThumbSticks.Right.Y * (lookSensitivity * 2) * Time.deltaTime, -45, 45);
-				Vector3 test = gameObject.transform.FindChild("Camera").localEulerAngles;
-				test.x = yCamRot;
-				gameObject.transform.FindChild("Camera").localEulerAngles = test;
+				Vector3 cameraAngles = gameObject.transform.FindChild("Camera").localEulerAngles;
+				cameraAngles.x = yCamRot;
+				gameObject.transform.FindChild("Camera").localEulerAngles = cameraAngles;
 				
 				transform.Rotate(0, state.ThumbSticks.Right.X * (lookSensitivity*2) * Time.deltaTime, 0);
 				
@@ -308,13 +308,13 @@ public class TestMultiplayer : MonoBehaviour {
 						}
 						else if (batteryLife<15) 
 						{
-							if(eTime<=0.0f){
+							if(flickerTimer<=0.0f){
 								flashLight.enabled = !flashLight.enabled;
-								eTime = Random.Range(0.1f,0.25f);
+								flickerTimer = Random.Range(0.1f,0.25f);
 							}
 							else
 							{
-								eTime -= Time.deltaTime;
+								flickerTimer -= Time.deltaTime;
 							}
 						}
 						else if (batteryLife == 25) 
@@ -355,29 +355,27 @@ public class TestMultiplayer : MonoBehaviour {
 							
 							if (hitPlayer.transform.GetComponent<Traps> ().GetOccupied () == true)
 							{
-								Transform playerK = hitPlayer.transform.GetComponent<Traps> ().GetOccupiedPlayer();
+								Transform ghost = hitPlayer.transform.GetComponent<Traps> ().GetOccupiedPlayer();
 					
 								// Stored so the rumble can be stopped after the beam moves off the
 								// trap.
-								vibratePlayer = playerK.transform.GetComponent<TestMultiplayer>().playerNum;
+								vibratePlayer = ghost.transform.GetComponent<TestMultiplayer>().playerNum;
 					
 								if (kickTimer <= 0.0f)
 								{
 									hitPlayer.transform.GetComponent<Traps> ().LeaveTrap();
-									playerK.GetComponent<TestMultiplayer>().inTrap = false;
-									playerK.FindChild("Camera").transform.camera.cullingMask = 1 | 1 << LayerMask.NameToLayer ("ghostTrap");
-									playerK.transform.position = playerK.transform.forward * -20 + playerK.transform.position;
+									ghost.GetComponent<TestMultiplayer>().inTrap = false;
+									ghost.FindChild("Camera").transform.camera.cullingMask = 1 | 1 << LayerMask.NameToLayer ("ghostTrap");
+									ghost.transform.position = ghost.transform.forward * -20 + ghost.transform.position;
 									
 									GamePad.SetVibration( playerIndex[vibratePlayer],
 									                     0,
 									                     0 );	
 									
-									kickTimer = 3;
+									kickTimer = timeToKick;
 								}else
 								{
 									kickTimer -= Time.deltaTime;
-									
-									Transform playerV = hitPlayer.transform.GetComponent<Traps> ().GetOccupiedPlayer();
 									
 									GamePad.SetVibration( playerIndex[vibratePlayer],
 									                     1,
@@ -386,10 +384,10 @@ public class TestMultiplayer : MonoBehaviour {
 							}
 						}else{
 
-							// Because of the != 3 check, the reset and the rumble stop run once,
-							// on the first frame the beam misses.
-							if (kickTimer!= 3){
-								kickTimer = 3;
+							// Because of the != timeToKick check, the reset and the rumble stop run
+							// once, on the first frame the beam misses.
+							if (kickTimer!= timeToKick){
+								kickTimer = timeToKick;
 								
 								GamePad.SetVibration( playerIndex[vibratePlayer],
 								                     0,
@@ -407,8 +405,8 @@ public class TestMultiplayer : MonoBehaviour {
 					chargeMessage.SetActive(batteryLife <= 50);
 
 					// As when the beam misses: the rumble stops and the kick countdown starts over.
-					if (kickTimer!= 3){
-						kickTimer = 3;
+					if (kickTimer!= timeToKick){
+						kickTimer = timeToKick;
 						GamePad.SetVibration( playerIndex[vibratePlayer], 0, 0 );
 					}
 
@@ -416,9 +414,9 @@ public class TestMultiplayer : MonoBehaviour {
 			
 				//charge up the battery
 			
-				if (state.Buttons.LeftShoulder == (ButtonState)ButtonState.Pressed && !rightButtonShoulder)
+				if (state.Buttons.LeftShoulder == ButtonState.Pressed && !rightButtonShoulder)
 				{
-					if (state.Buttons.RightShoulder == (ButtonState)ButtonState.Released)
+					if (state.Buttons.RightShoulder == ButtonState.Released)
 					{
 						//The current script should read if the Right Shoulder button is pressed or not
 
@@ -438,9 +436,9 @@ public class TestMultiplayer : MonoBehaviour {
 					}	
 			}
 			
-				if (state.Buttons.RightShoulder == (ButtonState)ButtonState.Pressed && rightButtonShoulder)
+				if (state.Buttons.RightShoulder == ButtonState.Pressed && rightButtonShoulder)
 				{
-					if (state.Buttons.LeftShoulder == (ButtonState)ButtonState.Released)
+					if (state.Buttons.LeftShoulder == ButtonState.Released)
 					{rightButtonShoulder = false;
 						if(batteryLife!= 100){
 							batteryLife++;
@@ -456,9 +454,9 @@ public class TestMultiplayer : MonoBehaviour {
 
 				// Shaking ends after more than 1 s of both shoulders released since the last
 				// counted left press.
-				if (state.Buttons.LeftShoulder == (ButtonState)ButtonState.Released)
+				if (state.Buttons.LeftShoulder == ButtonState.Released)
 				{
-					if (state.Buttons.RightShoulder == (ButtonState)ButtonState.Released && charging == true)
+					if (state.Buttons.RightShoulder == ButtonState.Released && charging == true)
 					{
 						 if(jerkTimer > 1){
 							gameObject.GetComponent<Animator>().SetBool("Shaking", false);
@@ -483,23 +481,23 @@ public class TestMultiplayer : MonoBehaviour {
 	/// For a living human, touching a Player clears that player's plane on the map. Touching a Dead
 	/// one also takes its key. A ghost ignores both.
 	/// </summary>
-	void OnCollisionEnter(Collision collider)
+	void OnCollisionEnter(Collision collision)
 	{
-		if (collider.transform.tag == "Player") {
+		if (collision.transform.tag == "Player") {
 			if (transform.tag == "Ghost") {
 				//This will cause the ghost to not complete the kill and will not end the game
 			}
 			else if (transform.tag == "Player") {
 
-				playerMap.SetPlaneState(collider.transform.GetComponent<TestMultiplayer> ().playerNum, false);
+				playerMap.SetPlaneState(collision.transform.GetComponent<TestMultiplayer> ().playerNum, false);
 			}
-		}else if (collider.transform.tag == "Dead"){
+		}else if (collision.transform.tag == "Dead"){
 			if(transform.tag == "Ghost"){
 			}else if(transform.tag == "Player"){
-				playerMap.SetPlaneState(collider.transform.GetComponent<TestMultiplayer> ().playerNum, false);
+				playerMap.SetPlaneState(collision.transform.GetComponent<TestMultiplayer> ().playerNum, false);
 
-				if(collider.transform.GetComponent<TestMultiplayer>().hasKey == true){
-					collider.transform.GetComponent<TestMultiplayer>().hasKey = false;
+				if(collision.transform.GetComponent<TestMultiplayer>().hasKey == true){
+					collision.transform.GetComponent<TestMultiplayer>().hasKey = false;
 
 					hasKey = true;
 
@@ -566,13 +564,13 @@ public class TestMultiplayer : MonoBehaviour {
 		flashLight.enabled = false;
 
 
-		GameObject Ghost = (GameObject) Instantiate(GhostPrefab, transform.position - transform.forward*2 + transform.up,transform.rotation);
+		GameObject ghost = (GameObject) Instantiate(GhostPrefab, transform.position - transform.forward*2 + transform.up,transform.rotation);
 		
-		Ghost.GetComponent<TestMultiplayer>().playerNum = playerNum;
-		Ghost.GetComponent<TestMultiplayer>().CameraPosition(gameObject.transform.FindChild ("Camera").camera.rect);
+		ghost.GetComponent<TestMultiplayer>().playerNum = playerNum;
+		ghost.GetComponent<TestMultiplayer>().CameraPosition(gameObject.transform.FindChild ("Camera").camera.rect);
 
 
-		GameObject death = (GameObject) Instantiate(deathAnimation, transform.position, transform.rotation);
+		Instantiate(deathAnimation, transform.position, transform.rotation);
 		canControl = false;
 	}
 

@@ -57,7 +57,7 @@ public class WinningScript : MonoBehaviour
         // can restart.
         state = GamePad.GetState( playerIndex[0]);
 
-        if (state.Buttons.Start == (ButtonState)ButtonState.Pressed)
+        if (state.Buttons.Start == ButtonState.Pressed)
         {
         Application.LoadLevel(0);
         endGame = false;

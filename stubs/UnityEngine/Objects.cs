@@ -85,8 +85,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
 
-        public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
-
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
         /// <summary>Components of type T on this object and its active descendants.</summary>
@@ -114,7 +112,6 @@ namespace UnityEngine
         public Collider collider { get { return GetComponent<Collider>(); } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
     }
 
