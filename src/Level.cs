@@ -162,7 +162,7 @@ public class Level : MonoBehaviour
 
         List<GameObject> players = new List<GameObject>();
         for( int i = 0; i < 4; i++ ) {
-            Vector3 spawnPos = new Vector3( spawnPoints[i].x * 10.0f, 0.0f, spawnPoints[i].y * 10.0f );
+            Vector3 spawnPos = new Vector3( spawnPoints[i].x * MAP_SIZE, 0.0f, spawnPoints[i].y * MAP_SIZE );
             GameObject player = Instantiate( playerPrefabs[i], spawnPos, playerPrefabs[i].transform.rotation ) as GameObject;
             TestMultiplayer p = player.GetComponent<TestMultiplayer>();
             p.playerNum = i;
@@ -263,7 +263,6 @@ public class Level : MonoBehaviour
 
 	void FillOuter(Point2D start)
 	{
-		Point2D[] dirs = { Point2D.Up, Point2D.Down, Point2D.Right, Point2D.Left };
 		for( int i = 0; i < 4; i++ ) { 
 			Point2D point = start + dirs[i];
 			if( map.ContainsKey( point ) == false && map.ContainsKey( start ) && map[start].GetIsDirOpen( i ) == true )
@@ -285,13 +284,12 @@ public class Level : MonoBehaviour
 
 	void CreateDeadEnd(Point2D start)
 	{
-		Point2D[] dirs = { Point2D.Up, Point2D.Down, Point2D.Right, Point2D.Left };
 		for( int i = 0; i < 4; i++ ) {
 			Point2D point = start + dirs[i];
 			if( map.ContainsKey( point ) && map.ContainsKey( start ) == false && map[point].GetIsInverseOpen( i ) ) {
 				// endCaps[i] is the cap put in direction i of a room (see FillOuter); this one lies
 				// in the opposite direction of point: up<->down, right<->left.
-				Room room = CreateRoom( start, endCaps[i ^ 1] );
+				CreateRoom( start, endCaps[i ^ 1] );
 				return;
 			}
 		}
@@ -328,14 +326,6 @@ public class Level : MonoBehaviour
 	void GenerateInner( Point2D start )
 	{
         TileState[] surround = new TileState[4];
-        Point2D[] dirs = 
-        {
-            Point2D.Up,
-            Point2D.Down,
-            Point2D.Right,
-            Point2D.Left
-        };
-        int[] inverse = { 1, 0, 3, 2 };
         for( int i = 0; i < 4; i++ ){
             Point2D dir = dirs[i];
             Point2D point = start + dir;
@@ -441,7 +431,7 @@ public class Level : MonoBehaviour
 		Gizmos.color = color;
 		foreach( Point2D point in map.Keys ) {
 			if( IsInSpawnArea( point, dir ) ) {
-				Gizmos.DrawSphere( new Vector3( point.x * 10.0f, 0.0f, point.y * 10.0f ), 5.0f );
+				Gizmos.DrawSphere( new Vector3( point.x * MAP_SIZE, 0.0f, point.y * MAP_SIZE ), 5.0f );
 			}
 		}
 	}

@@ -71,7 +71,7 @@ public class Room : UnityEngine.MonoBehaviour
                 {
                     UnityEngine.Object.Instantiate(
                             doorPrefab,
-                            this.transform.position + new UnityEngine.Vector3(dir.x * 5.0f, 0.0f, dir.y * 5.0f),
+                            position,
                             UnityEngine.Quaternion.LookRotation(forward));
                 }
             }
